@@ -154,7 +154,7 @@ internal class InputText : UserControl {
         Tag = null;
         var empty = String.IsNullOrEmpty(text);
         if (reset || empty)
-            Datum = BigUnsigned.NaN;
+            Datum = BigUnsigned.Invalid;
         SetText(empty ? "" : text);
     }
     public void SetSpace(int space, bool reset) {
@@ -240,6 +240,10 @@ internal class InputText : UserControl {
         inSetText = false;
     }
     private void TextBox_TextChanged(Object sender, EventArgs ea) {
+
+        // Text typed by the user, not set through SetText, makes the stored number stale.
+        if (!inSetText)
+            Datum = BigUnsigned.Invalid;
 
         if (Tag != null) {
             NameL = label;

@@ -433,7 +433,7 @@ internal class MainForm : Form
 
 			// A stored number is used when present; otherwise the text is parsed in the source
 			// base.
-			if (BigUnsigned.IsNull(u_2) || u_2.IsNaN) u_2 = BigUnsigned.Parse(input.Value, myBase);
+			if (BigUnsigned.IsNull(u_2) || u_2.IsInvalid) u_2 = BigUnsigned.Parse(input.Value, myBase);
 
 			// Index 2 and 5 are result fields; they are rewritten only on a forced fill.
 			if (index % 3 == 2)
@@ -600,9 +600,9 @@ internal class MainForm : Form
 
 			bool shorts = Shorts, auto = InAuto;
 
-			// Lower fields are used when typing there without auto fill, or in both-sets mode with
-			// the lower set chosen or Shift held.
-			bool toDown = InDown && !auto || InBoth && (InDown || shift); // Все данные в нижней строке
+			// Lower fields are used when typing there, or in both-sets mode with the lower set chosen
+			// or Shift held.
+			bool toDown = InDown || InBoth && (InDown || shift); // Все данные в нижней строке
 
 			if (toDown) // Данные только в нижней цифровой строке
 			{
@@ -635,21 +635,22 @@ internal class MainForm : Form
 			}
 			else // Выполнение действия
 			{
-				BigUnsigned n = BigUnsigned.NaN, rr = BigUnsigned.NaN; uint inM = toDown ? InBase : 10;
+				BigUnsigned n = BigUnsigned.Invalid, rr = BigUnsigned.Invalid; uint inM = toDown ? InBase : 10;
 				DateTime startTime = DateTime.Now;
 
 				try
 				{
-					if (shift) // Добавление/вычитание единицы или сдвиг на 1 в поле (Shift+Click)
+					// Only + − << >> step the focused field; other operations with Shift use the lower set.
+					if (shift && (name == "+" || name == "−" || name == "<<" || name == ">>")) // Добавление/вычитание единицы или сдвиг на 1 в поле (Shift+Click)
 					{
 						// Fields 0..2 are decimal and 3..5 use the selected base.
 						inM = Array.IndexOf<InputText>(inputs, first) < 3 ? 10 : InBase;
 						BigUnsigned aa = BigUnsigned.Parse(first.Value, inM);
-						if (name == "+") BigUnsigned.Inc(aa);
-						else if (name == "−") BigUnsigned.Dec(aa);
-						else if (name == ">>") aa = BigUnsigned.ShiftRight(aa, 1);
-						else if (name == "<<") aa = BigUnsigned.ShiftLeft(aa, 1);
-						if (!aa.IsNaN) first.SetValue(aa, inM, shorts);
+						if (name == "+") aa = BigUnsigned.Inc(aa);
+						else if (name == "−") aa = BigUnsigned.Dec(aa);
+						else if (name == ">>") aa = BigUnsigned.Shr(aa, 1);
+						else if (name == "<<") aa = BigUnsigned.Shl(aa, 1);
+						if (!aa.IsInvalid) first.SetValue(aa, inM, shorts);
 					}
 					else // Вычисление по двум операндам
 					{
@@ -669,8 +670,8 @@ internal class MainForm : Form
 
 								// For >> the bits shifted out are returned in rr and shown as a
 								// remainder.
-								n = name == "**" ? BigUnsigned.Pow(aa, nB) : name == "<<" ? BigUnsigned.ShiftLeft(aa, nB) :
-								    BigUnsigned.ShiftRightWithRemainder(aa, nB, out rr, true);
+								n = name == "**" ? BigUnsigned.Pow(aa, nB) : name == "<<" ? BigUnsigned.Shl(aa, nB) :
+								    BigUnsigned.Shr(aa, nB, out rr, true);
 							}
 							else
 							{
@@ -685,8 +686,8 @@ internal class MainForm : Form
 								case "%": n = aa % bb; break;
 								case "/": n = BigUnsigned.DivRem(aa, bb, out rr); break;
 								case "Pn": n = BigUnsigned.Factorial(aa); break;
-								case "An": n = BigUnsigned.ArrangementCount(aa, bb); break;
-								case "Cn": n = BigUnsigned.CombinationCount(aa, bb); break;
+								case "An": n = BigUnsigned.Permutations(aa, bb); break;
+								case "Cn": n = BigUnsigned.Combinations(aa, bb); break;
 							}
 						#endregion
 					}
@@ -696,16 +697,16 @@ internal class MainForm : Form
 					inputR.Error = ex.Message;
 				}
 
-				// n stays NaN when parsing or the operation throws, so the error text set above is
+				// n stays Invalid when parsing or the operation throws, so the error text set above is
 				// left as it is.
-				if (!n.IsNaN) // Результат был вычислен
+				if (!n.IsInvalid) // Результат был вычислен
 				{
 					inputR.SetValue(n, inM, shorts);
 					inputR.NameR = name; if (auto) inputP.NameR = name;      // Выполненное действие в строке состояний
 
 					nameR = oprTip1;
 
-					if (!rr.IsNaN) // Вычисление остатка
+					if (!rr.IsInvalid) // Вычисление остатка
 					{
 						bool rrIsNull = rr.IsZero; string rrTxt = rr.ToString(inM);
 						// "0" marks an exact result and "!" a non-zero remainder.

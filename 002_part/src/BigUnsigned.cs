@@ -236,7 +236,7 @@ internal partial class BigUnsigned {
 	}
 
 	public static BigUnsigned FallingFactorial(BigUnsigned dataT, BigUnsigned dataF) {
-		if (dataT.IsZero || dataT.IsNext) {
+		if (dataT.IsZero || dataT.IsNext || dataF > dataT) {
 			return Next;
 		}
 		BigUnsigned result = new BigUnsigned(dataT);
@@ -404,7 +404,7 @@ internal partial class BigUnsigned {
 			byte b;
 			// Reads fixed-width digits from the least significant bit upward and prepends each, so
 			// the most significant digit ends up first.
-			for (i = 0; i <= bits - shifts; i += shifts) {
+			for (i = 0; i < bits; i += shifts) {
 				b = GetValue(i, shifts);
 				result.Insert(0, b.ToString(sformat));
 			}
@@ -600,9 +600,13 @@ internal partial class BigUnsigned {
 	}
 	
 	/// <summary>
-	/// Increments in place and returns the same instance, so the argument itself changes.
+	/// Increments in place and returns the same instance, so the argument itself changes; a shared
+	/// instance (Zero, Next, Invalid) is copied first.
 	/// </summary>
 	public static BigUnsigned Inc(BigUnsigned data) {
+		if (ReferenceEquals(data, Zero) || ReferenceEquals(data, Next) || ReferenceEquals(data, Invalid)) {
+			data = new BigUnsigned(data);
+		}
 		if (data.Simple) {
 			if (data.small != UInt64.MaxValue) {
 				data.small++;
@@ -615,7 +619,6 @@ internal partial class BigUnsigned {
 		int length = data.BytesLength;
 		for (int i = 0; i < length; i++) {
 			prev = bytes[i];
-			byte prev0 = prev;
 			for (int j = 0; j < 8; j++) {
 				next = (byte)(1 << j);
 				if ((prev & next) != 0) {
@@ -626,18 +629,25 @@ internal partial class BigUnsigned {
 					break;
 				}
 			}
-			if (prev != prev0) {
-				bytes[i] = (byte)prev;
-				break;
+			bytes[i] = (byte)prev;
+			// A byte that wrapped to 0 carries into the next one.
+			if (prev != 0) {
+				return data;
 			}
 		}
+		data.IncreaseLength(length + 1);
+		data.bytes[length] = 1;
 		return data;
 	}
 	
 	/// <summary>
-	/// Decrements in place and returns the same instance; a small zero stays zero.
+	/// Decrements in place and returns the same instance; a small zero stays zero. A shared instance
+	/// (Zero, Next, Invalid) is copied first.
 	/// </summary>
 	public static BigUnsigned Dec(BigUnsigned data) {
+		if (ReferenceEquals(data, Zero) || ReferenceEquals(data, Next) || ReferenceEquals(data, Invalid)) {
+			data = new BigUnsigned(data);
+		}
 		if (data.Simple) {
 			if (data.small != 0) {
 				data.small--;
@@ -649,7 +659,6 @@ internal partial class BigUnsigned {
 		int length = data.BytesLength;
 		for (int i = 0; i < length; i++) {
 			prev = bytes[i];
-			byte prev0 = prev;
 			for (int j = 0; j < 8; j++) {
 				next = (byte)(1 << j);
 				if ((prev & next) == 0) {
@@ -660,8 +669,9 @@ internal partial class BigUnsigned {
 					break;
 				}
 			}
-			if (prev != prev0) {
-				bytes[i] = (byte)prev;
+			bytes[i] = (byte)prev;
+			// A byte that wrapped to 0xFF borrows from the next one.
+			if (prev != 0xFF) {
 				break;
 			}
 		}
@@ -897,7 +907,7 @@ internal partial class BigUnsigned {
 			sub = size - add;
 		byte data = (byte)(bytes[shift] >> old);
 		if (sub != 0) {
-			if (sub > 0) {
+			if (sub > 0 && shift + 1 < bytes.Length) {
 				data |= (byte)(bytes[shift + 1] << add);
 			}
 			data &= GetRBMask(size);
@@ -988,6 +998,7 @@ internal partial class BigUnsigned {
 		}
 		if (count > (shift << 3)) {
 			count = shift << 3;
+			old = 0;
 		}
 		if (data.Simple) {
 			return count <= 64 ? data.small & GetMask(count, 0) : data.small;
