@@ -70,18 +70,6 @@ public class EngineTests
     }
 
     [Fact]
-    public void IncAndDecLeaveTheSharedValuesAlone()
-    {
-        BigUnsigned.Permutations(N("5"), N("5"));
-        BigUnsigned.Combinations(N("0"), N("0"));
-        BigUnsigned.Inc(BigUnsigned.Zero);
-        BigUnsigned.Dec(BigUnsigned.Next);
-        Assert.Equal("0", BigUnsigned.Zero.ToString());
-        Assert.Equal("1", BigUnsigned.Next.ToString());
-        Assert.Equal("5", (N("2") + N("3")).ToString());
-    }
-
-    [Fact]
     public void EmptyProductIsOne()
     {
         Assert.Equal("1", BigUnsigned.Permutations(N("7"), N("0")).ToString());

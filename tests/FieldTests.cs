@@ -43,9 +43,7 @@ public class FieldTests
     {
         Ui.Run(form =>
         {
-            var inputs = Ui.Inputs(form);
-            Ui.Enter(inputs[0], "100");
-            Ui.Enter(inputs[1], "7");
+            var inputs = Ui.Operands(form, "100", "7");
             Ui.Click(form, "/");
             Assert.Equal("14", inputs[2].Value);
             Assert.Equal("!", inputs[2].labelRt.Text);
@@ -62,18 +60,14 @@ public class FieldTests
     {
         Ui.Run(form =>
         {
-            var inputs = Ui.Inputs(form);
-            Ui.Enter(inputs[0], "5");
-            Ui.Enter(inputs[1], "5");
+            var inputs = Ui.Operands(form, "5", "5");
             Ui.Click(form, "An");
             Ui.Enter(inputs[1], "0");
             Ui.Click(form, "+", Keys.Shift);
-            Ui.Enter(inputs[0], "0");
-            Ui.Enter(inputs[1], "0");
+            Ui.Operands(form, "0", "0");
             Ui.Click(form, "+");
             Assert.Equal("0", inputs[2].Value);
-            Ui.Enter(inputs[0], "2");
-            Ui.Enter(inputs[1], "3");
+            Ui.Operands(form, "2", "3");
             Ui.Click(form, "+");
             Assert.Equal("5", inputs[2].Value);
         });

@@ -28,21 +28,11 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Ui.Inputs(form);
-            Ui.Enter(inputs[0], "123456789012345678901234567890");
-            Ui.Enter(inputs[1], "987654321");
+            var inputs = Ui.Operands(form, "123456789012345678901234567890", "987654321");
             Ui.Click(form, "+");
             Assert.Equal("123456789012345678902222222211", inputs[2].Value);
             Assert.Equal("123 456 789 012 345 678 902 222 222 211", inputs[5].textBox.Text);
         });
-    }
-
-    static InputText[] Operands(MainForm form, string a, string b)
-    {
-        var inputs = Ui.Inputs(form);
-        Ui.Enter(inputs[0], a);
-        Ui.Enter(inputs[1], b);
-        return inputs;
     }
 
     [Fact]
@@ -50,13 +40,13 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "2", "100");
+            var inputs = Ui.Operands(form, "2", "100");
             Ui.Click(form, "**");
             Assert.Equal("1267650600228229401496703205376", inputs[2].Value);
-            Operands(form, "3", "64");
+            Ui.Operands(form, "3", "64");
             Ui.Click(form, "<<");
             Assert.Equal("55340232221128654848", inputs[2].Value);
-            Operands(form, "1267650600228229401496703205379", "100");
+            Ui.Operands(form, "1267650600228229401496703205379", "100");
             Ui.Click(form, ">>");
             Assert.Equal("1", inputs[2].Value);
             Assert.Equal("3", inputs[2].Other);
@@ -69,10 +59,10 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "20", "");
+            var inputs = Ui.Operands(form, "20", "");
             Ui.Click(form, "Pn");
             Assert.Equal("2432902008176640000", inputs[2].Value);
-            Operands(form, "25", "7");
+            Ui.Operands(form, "25", "7");
             Ui.Click(form, "An");
             Assert.Equal("2422728000", inputs[2].Value);
             Ui.Click(form, "Cn");
@@ -85,7 +75,7 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "7", "25");
+            var inputs = Ui.Operands(form, "7", "25");
             Ui.Click(form, "+", Keys.Shift);
             Assert.Equal("26", inputs[1].Value);
             Ui.Click(form, "<<", Keys.Shift);
@@ -102,7 +92,7 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "4294967295", "10");
+            var inputs = Ui.Operands(form, "4294967295", "10");
             Ui.Check(form, "Hex", true);
             Assert.Equal("FFFF FFFF", inputs[3].textBox.Text);
             Assert.Equal("A", inputs[4].Value);
@@ -112,8 +102,7 @@ public class JobTests
             Ui.Check(form, "Dec", true);
             Ui.Check(form, "e:N", true);
             Assert.Equal("4294967295", inputs[3].Value);
-            Ui.Enter(inputs[0], "123000000");
-            Ui.Enter(inputs[1], "7e:3");
+            Ui.Operands(form, "123000000", "7e:3");
             Ui.Click(form, "Fill", Keys.Shift);
             Assert.Equal("7000", inputs[4].Value);
             Assert.Equal("4294967295", inputs[3].Value);
@@ -139,8 +128,7 @@ public class JobTests
             Assert.Equal("256", inputs[2].Value);
             Ui.Check(form, "2-nd", false);
             Ui.Check(form, "Calc", true);
-            Ui.Enter(inputs[0], "6");
-            Ui.Enter(inputs[1], "7");
+            Ui.Operands(form, "6", "7");
             Ui.Click(form, "×");
             Assert.Equal("42", inputs[2].Value);
             Ui.Click(form, "×", Keys.Shift);
@@ -153,7 +141,7 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "1", "2");
+            var inputs = Ui.Operands(form, "1", "2");
             Ui.Click(form, "<->");
             Assert.Equal("2 1", inputs[0].Value + " " + inputs[1].Value);
             Ui.Click(form, "+");
@@ -172,7 +160,7 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "5", "6");
+            var inputs = Ui.Operands(form, "5", "6");
             Ui.Click(form, "Clear", Keys.Control);
             Assert.Equal("5 6 - ", inputs[0].Value + " " + inputs[1].Other + " - " + inputs[1].Value);
             Ui.Click(form, "Clear");
@@ -191,7 +179,7 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "12", "");
+            var inputs = Ui.Operands(form, "12", "");
             inputs[0].Other = "34";
             Ui.LabelClick(inputs[0], Keys.None);
             Assert.Equal("34", inputs[0].Value);
@@ -209,7 +197,7 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "9", "4");
+            var inputs = Ui.Operands(form, "9", "4");
             Ui.Key(form, Keys.Alt | Keys.O);
             Assert.True(((RadioButton)form.Controls["Oct"]).Checked);
             Ui.Key(form, Keys.Alt | Keys.A);
@@ -260,7 +248,7 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            Operands(form, "11", "22");
+            Ui.Operands(form, "11", "22");
             Ui.Check(form, "Bin", true);
             Ui.Key(form, Keys.Control | Keys.N);
             var extra = (MainForm)Application.OpenForms.Cast<Form>().Single(f => f != form);
@@ -320,11 +308,11 @@ public class JobTests
     {
         Ui.Run(form =>
         {
-            var inputs = Operands(form, "18446744073709551616", "2147483648");
+            var inputs = Ui.Operands(form, "18446744073709551616", "2147483648");
             Ui.Click(form, "<<");
             var error = Record.Exception(() => BigUnsigned.Shl(BigUnsigned.Parse(inputs[0].Value, 10), int.MinValue));
             Assert.Equal(error.Message, inputs[2].textBox.Text);
-            Operands(form, "2", "3");
+            Ui.Operands(form, "2", "3");
             Ui.Click(form, "+");
             Assert.Equal("5", inputs[2].Value);
         });

@@ -77,6 +77,14 @@ static class Ui
         return form.Controls.OfType<InputText>().ToArray();
     }
 
+    public static InputText[] Operands(MainForm form, string a, string b)
+    {
+        var inputs = Inputs(form);
+        Enter(inputs[0], a);
+        Enter(inputs[1], b);
+        return inputs;
+    }
+
     public static void Click(MainForm form, string name, Keys keys = Keys.None)
     {
         Press(keys);
