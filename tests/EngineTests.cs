@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 public class EngineTests
@@ -77,6 +78,23 @@ public class EngineTests
         Assert.Equal("1", BigUnsigned.Combinations(N("7"), N("0")).ToString());
         Assert.Equal("1", BigUnsigned.Factorial(N("0")).ToString());
         Assert.Equal("7", BigUnsigned.Permutations(N("7"), N("1")).ToString());
+    }
+
+    [Fact]
+    public void CombinatoricsLeaveTheirArgumentsAlone()
+    {
+        BigUnsigned n = N("5"), k = N("3");
+        Assert.Equal("10", BigUnsigned.Combinations(n, k).ToString());
+        Assert.Equal("120", BigUnsigned.Factorial(n).ToString());
+        Assert.Equal("5 3", n.ToString() + " " + k.ToString());
+    }
+
+    [Fact]
+    public void EqualValuesFindEachOtherInAHashSet()
+    {
+        var set = new HashSet<BigUnsigned> { N("18446744073709551616"), N("1") };
+        Assert.Contains(N("18446744073709551616"), set);
+        Assert.Contains(BigUnsigned.Sub(N("18446744073709551617"), N("18446744073709551616")), set);
     }
 
     [Fact]

@@ -34,7 +34,7 @@ public class FieldTests
         Common.MoveInScreen(form, ScreenPosition.LeftBottom);
         Assert.Equal(new Point(area.Left, bottom), form.Location);
         Common.MoveInScreen(form, ScreenPosition.Center);
-        Assert.Equal(new Point(right / 2, bottom / 2), form.Location);
+        Assert.Equal(new Point((area.Left + right) / 2, (area.Top + bottom) / 2), form.Location);
         form.Dispose();
     }
 

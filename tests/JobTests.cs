@@ -132,6 +132,8 @@ public class JobTests
             Assert.Equal("42", inputs[2].Value);
             Ui.Click(form, "×", Keys.Shift);
             Assert.Equal("FF", inputs[5].Value);
+            Ui.Check(form, "Dec", true);
+            Assert.Equal("255", inputs[3].Value);
         });
     }
 

@@ -212,7 +212,7 @@ internal class InputText : UserControl {
                     // is zero.
                     if (was) { // Now no space ... but was
                         l = text1.Length;
-                        for (i = 0; i < l; i++) {
+                        for (i = 0; i < l && space == 0; i++) {
                             if (text1[i] == ' ')
                                 while (i < l - 1 && text1[++i] != ' ')
                                     space++;

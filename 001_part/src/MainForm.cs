@@ -395,7 +395,7 @@ internal class MainForm : Form
 	{
 		if (!inSetValues)
 		{
-			if (force || ToDown)
+			if (force || ToDown || InBoth)
 			{
 				inSetValues = true;
 				// Sources are fields 0..2 or, when input is in the lower set or both sets are
@@ -1209,6 +1209,10 @@ internal class MainForm : Form
 				else // Убить окно
 				{
 					forms.Remove(this);
+					// The static events would keep this window alive and its handlers running.
+					InputText.FocusChanged -= TextBox_FocusChanged;
+					InputText.ValueChanged -= TextBox_ValueChanged;
+					InputText.LabelClick -= TextBox_LabelClick;
 				}
 			}
 		}

@@ -29,8 +29,8 @@ internal static class Program {
         Application.EnableVisualStyles();
         var Styled = Application.RenderWithVisualStyles;
 
-        // True only when the major version is at least 6 and the minor version is at least 2.
-        NextWindows = Windows >= 6 && WindowsVersion.Minor >= 2;
+        // True from version 6.2 on: any major version above 6, or 6 with minor version 2 or more.
+        NextWindows = Windows > 6 || Windows == 6 && WindowsVersion.Minor >= 2;
         PrevWindows = Windows <= 5 || !Styled;
 
         // Styled controls are applied only on version 5 or later with visual styles active.
@@ -43,13 +43,14 @@ internal static class Program {
             }
 
         var Theme = Path.GetDirectoryName(Application.ExecutablePath);
-        var Drive = new DriveInfo(Theme);
+        // A network share (UNC path) has no drive letter, so DriveInfo would throw.
+        var Drive = Theme.StartsWith(@"\\") ? null : new DriveInfo(Theme);
         // Relative paths then resolve against the executable's folder.
         Directory.SetCurrentDirectory(Theme);
 
         // The folder is written to the default value of the user key only for a fixed drive with
         // no volume label.
-        if (Drive.DriveType == DriveType.Fixed && String.IsNullOrEmpty(Drive.VolumeLabel)) {
+        if (Drive != null && Drive.DriveType == DriveType.Fixed && String.IsNullOrEmpty(Drive.VolumeLabel)) {
             var Key = Registry.CurrentUser.CreateSubKey(@"Software\Example Software\Big Numbers");
             Key.SetValue(null, Theme);
             Key.Close();

@@ -117,11 +117,21 @@ internal partial class BigUnsigned {
 	}
 	
 	public override bool Equals(object obj) {
-		return Equ(this, (BigUnsigned)obj);
+		return obj is BigUnsigned && Equ(this, (BigUnsigned)obj);
 	}
 	
+	/// <summary>
+	/// Hashes the value, not the array, so equal values of either form hash alike.
+	/// </summary>
 	public override int GetHashCode() {
-		return Simple ? small.GetHashCode() : bytes.GetHashCode();
+		if (Simple) {
+			return small.GetHashCode();
+		}
+		ulong hash = 0;
+		for (int i = Length - 1; i >= 0; i--) {
+			hash = (hash << 8 | hash >> 56) ^ bytes[i];
+		}
+		return hash.GetHashCode();
 	}
 	
 	public byte[] GetBytes() {
@@ -232,7 +242,7 @@ internal partial class BigUnsigned {
 			dataF = d;
 			d = temp;
 		}
-		return Div(FallingFactorial(dataT, Inc(d)), Factorial(dataF));
+		return Div(FallingFactorial(dataT, Inc(new BigUnsigned(d))), Factorial(dataF));
 	}
 
 	public static BigUnsigned FallingFactorial(BigUnsigned dataT, BigUnsigned dataF) {
@@ -240,6 +250,7 @@ internal partial class BigUnsigned {
 			return Next;
 		}
 		BigUnsigned result = new BigUnsigned(dataT);
+		dataT = new BigUnsigned(dataT);
 		while (dataF < dataT) {
 			result *= Dec(dataT);
 		}
@@ -499,7 +510,7 @@ internal partial class BigUnsigned {
 				f = true;
 			}
 		}
-		return !factor.IsZero ? result.IsZero ? factor :
+		return !factor.IsZero ? !f ? factor :
 			Mul(result, factor) : result;
 	}
 

@@ -50,10 +50,9 @@ internal static class Common {
 				y = b;
 				break;
 			case ScreenPosition.Center:
-				// Half of the far-edge coordinate, which centres the form only when the working
-				// area starts at zero.
-				x = e / 2;
-				y = b / 2;
+				// Midway between the near and far edges of the working area.
+				x = (l + e) / 2;
+				y = (t + b) / 2;
 				break;
 		}
 		form.Location = new Point(x, y);
