@@ -46,11 +46,11 @@ internal partial class BigUnsigned {
 		return power >= 0;
 	}
 
-	public static bool Grt(BigUnsigned data1, BigUnsigned data2) {
-		return Ltl(data2, data1);
+	public static bool IsGreater(BigUnsigned data1, BigUnsigned data2) {
+		return IsLess(data2, data1);
 	}
 
-	public static bool Ltl(BigUnsigned data1, BigUnsigned data2) {
+	public static bool IsLess(BigUnsigned data1, BigUnsigned data2) {
 		if (BothSimple(data1, data2)) {
 			return data1.small < data2.small;
 		}
@@ -69,7 +69,7 @@ internal partial class BigUnsigned {
 		return false;
 	}
 
-	public static bool Equ(BigUnsigned data1, BigUnsigned data2) {
-		return !Ltl(data1, data2) && !Ltl(data2, data1);
+	public static bool IsEqual(BigUnsigned data1, BigUnsigned data2) {
+		return !IsLess(data1, data2) && !IsLess(data2, data1);
 	}
 }

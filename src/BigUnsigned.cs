@@ -12,7 +12,7 @@ internal partial class BigUnsigned {
 	public static readonly BigUnsigned
 		Invalid = new BigUnsigned(),
 		Zero = new BigUnsigned(0U),
-		Next = new BigUnsigned(1U);
+		One = new BigUnsigned(1U);
 	
 	public BigUnsigned() {
 		error = true;
@@ -88,11 +88,11 @@ internal partial class BigUnsigned {
 	}
 	
 	public static bool operator >(BigUnsigned data1, BigUnsigned data2) {
-		return Grt(data1, data2);
+		return IsGreater(data1, data2);
 	}
 	
 	public static bool operator <(BigUnsigned data1, BigUnsigned data2) {
-		return Ltl(data1, data2);
+		return IsLess(data1, data2);
 	}
 	
 	public static bool operator >=(BigUnsigned data1, BigUnsigned data2) {
@@ -104,7 +104,7 @@ internal partial class BigUnsigned {
 	}
 	
 	public static bool operator ==(BigUnsigned data1, BigUnsigned data2) {
-		return Equ(data1, data2);
+		return IsEqual(data1, data2);
 	}
 	
 	public static bool operator !=(BigUnsigned data1, BigUnsigned data2) {
@@ -117,7 +117,7 @@ internal partial class BigUnsigned {
 	}
 	
 	public override bool Equals(object obj) {
-		return obj is BigUnsigned && Equ(this, (BigUnsigned)obj);
+		return obj is BigUnsigned && IsEqual(this, (BigUnsigned)obj);
 	}
 	
 	/// <summary>
@@ -189,24 +189,24 @@ internal partial class BigUnsigned {
 		return basis == 10 || basis == 8 ? 3 : 4;
 	}
 	
-	public bool IsNext {
-		get { return Simple && small == 1 || NBytes; }
+	public bool IsOne {
+		get { return Simple && small == 1 || OnlyLowestBit; }
 	}
 	
-	public bool HasBit {
+	public bool HasTopBit {
 		get { return Simple && (small & 0x8000000000000000) != 0; }
 	}
 
 	public static bool IsGreaterOrEqual(BigUnsigned data1, BigUnsigned data2) {
-		return !Ltl(data1, data2);
+		return !IsLess(data1, data2);
 	}
 
 	public static bool IsLessOrEqual(BigUnsigned data1, BigUnsigned data2) {
-		return !Grt(data1, data2);
+		return !IsGreater(data1, data2);
 	}
 	
 	public static bool NotEqual(BigUnsigned data1, BigUnsigned data2) {
-		return !Equ(data1, data2);
+		return !IsEqual(data1, data2);
 	}
 	
 	public static bool BothSimple(BigUnsigned data1, BigUnsigned data2) {
@@ -214,58 +214,58 @@ internal partial class BigUnsigned {
 	}
 	
 	public static bool EitherHasTopBit(BigUnsigned data1, BigUnsigned data2) {
-		return data1.HasBit || data2.HasBit;
+		return data1.HasTopBit || data2.HasTopBit;
 	}
 
 	/// <summary>
 	/// 0! is 1; otherwise the product n down to 2.
 	/// </summary>
-	public static BigUnsigned Factorial(BigUnsigned dataT) {
-		return !dataT.IsZero ? FallingFactorial(dataT, 1U) : 1U;
+	public static BigUnsigned Factorial(BigUnsigned n) {
+		return !n.IsZero ? FallingFactorial(n, 1U) : 1U;
 	}
 	
 	/// <summary>
 	/// nPk = n!/(n-k)!, computed as the product from n down to n-k+1.
 	/// </summary>
-	public static BigUnsigned Permutations(BigUnsigned dataT, BigUnsigned dataF) {
-		return FallingFactorial(dataT, Inc(Sub(dataT, dataF)));
+	public static BigUnsigned Permutations(BigUnsigned n, BigUnsigned k) {
+		return FallingFactorial(n, Inc(Sub(n, k)));
 	}
 	
 	/// <summary>
 	/// Uses the larger of k and n-k as the cut-off so fewer factors are multiplied; for n=5, k=3, d
 	/// becomes 3 and the result is (5*4)/2! = 10.
 	/// </summary>
-	public static BigUnsigned Combinations(BigUnsigned dataT, BigUnsigned dataF) {
-		BigUnsigned d = Sub(dataT, dataF);
-		if (dataF > d) {
-			BigUnsigned temp = dataF;
-			dataF = d;
+	public static BigUnsigned Combinations(BigUnsigned n, BigUnsigned k) {
+		BigUnsigned d = Sub(n, k);
+		if (k > d) {
+			BigUnsigned temp = k;
+			k = d;
 			d = temp;
 		}
-		return Div(FallingFactorial(dataT, Inc(new BigUnsigned(d))), Factorial(dataF));
+		return Div(FallingFactorial(n, Inc(new BigUnsigned(d))), Factorial(k));
 	}
 
-	public static BigUnsigned FallingFactorial(BigUnsigned dataT, BigUnsigned dataF) {
-		if (dataT.IsZero || dataT.IsNext || dataF > dataT) {
-			return Next;
+	public static BigUnsigned FallingFactorial(BigUnsigned top, BigUnsigned bottom) {
+		if (top.IsZero || top.IsOne || bottom > top) {
+			return One;
 		}
-		BigUnsigned result = new BigUnsigned(dataT);
-		dataT = new BigUnsigned(dataT);
-		while (dataF < dataT) {
-			result *= Dec(dataT);
+		BigUnsigned result = new BigUnsigned(top);
+		top = new BigUnsigned(top);
+		while (bottom < top) {
+			result *= Dec(top);
 		}
 		return result;
 	}
 
 	public static BigUnsigned Div(BigUnsigned data1, BigUnsigned data2) {
-		BigUnsigned remainXX;
-		return DivRem(data1, data2, out remainXX);
+		BigUnsigned remainder;
+		return DivRem(data1, data2, out remainder);
 	}
 
 	public static BigUnsigned Rem(BigUnsigned data1, BigUnsigned data2) {
-		BigUnsigned remainXX;
-		DivRem(data1, data2, out remainXX);
-		return remainXX;
+		BigUnsigned remainder;
+		DivRem(data1, data2, out remainder);
+		return remainder;
 	}
 
 	/// <summary>
@@ -308,7 +308,7 @@ internal partial class BigUnsigned {
 	private static ulong GetMask(int size, int plus) {
 		ulong result = 0;
 		while (size > 0) {
-			result |= (ulong)(1L << (--size));
+			result |= 1UL << --size;
 		}
 		return result << plus;
 	}
@@ -373,7 +373,7 @@ internal partial class BigUnsigned {
 		if (IsZero) {
 			return "0";
 		}
-		if (IsNext) {
+		if (IsOne) {
 			return "1";
 		}
 		if (IsInvalid) {
@@ -462,7 +462,7 @@ internal partial class BigUnsigned {
 	public static BigUnsigned Parse(string digits, uint basis) {
 		BigUnsigned result = Zero;
 		BigUnsigned factor = Zero,
-			n2k = Next;
+			place = One;
 		int i = digits.LastIndexOf(':');
 		if (i > 0) {
 			int e;
@@ -504,9 +504,9 @@ internal partial class BigUnsigned {
 				// The place value is only advanced after the first accepted digit, so skipped
 				// characters do not shift positions.
 				if (f) {
-					n2k *= basis;
+					place *= basis;
 				}
-				result += n * n2k;
+				result += n * place;
 				f = true;
 			}
 		}
@@ -514,14 +514,14 @@ internal partial class BigUnsigned {
 			Mul(result, factor) : result;
 	}
 
-	public bool NBytes {
+	public bool OnlyLowestBit {
 		get { int power; return Is2PowerN(out power) && power == 0; }
 	}
 	
 	/// <summary>
 	/// Number of set bits plus one; Mul uses it to iterate the operand with fewer set bits.
 	/// </summary>
-	public int NextCount {
+	public int BitCount {
 		get {
 			int result = 1;
 			int length = Length;
@@ -612,10 +612,10 @@ internal partial class BigUnsigned {
 	
 	/// <summary>
 	/// Increments in place and returns the same instance, so the argument itself changes; a shared
-	/// instance (Zero, Next, Invalid) is copied first.
+	/// instance (Zero, One, Invalid) is copied first.
 	/// </summary>
 	public static BigUnsigned Inc(BigUnsigned data) {
-		if (ReferenceEquals(data, Zero) || ReferenceEquals(data, Next) || ReferenceEquals(data, Invalid)) {
+		if (ReferenceEquals(data, Zero) || ReferenceEquals(data, One) || ReferenceEquals(data, Invalid)) {
 			data = new BigUnsigned(data);
 		}
 		if (data.Simple) {
@@ -640,7 +640,7 @@ internal partial class BigUnsigned {
 					break;
 				}
 			}
-			bytes[i] = (byte)prev;
+			bytes[i] = prev;
 			// A byte that wrapped to 0 carries into the next one.
 			if (prev != 0) {
 				return data;
@@ -653,10 +653,10 @@ internal partial class BigUnsigned {
 	
 	/// <summary>
 	/// Decrements in place and returns the same instance; a small zero stays zero. A shared instance
-	/// (Zero, Next, Invalid) is copied first.
+	/// (Zero, One, Invalid) is copied first.
 	/// </summary>
 	public static BigUnsigned Dec(BigUnsigned data) {
-		if (ReferenceEquals(data, Zero) || ReferenceEquals(data, Next) || ReferenceEquals(data, Invalid)) {
+		if (ReferenceEquals(data, Zero) || ReferenceEquals(data, One) || ReferenceEquals(data, Invalid)) {
 			data = new BigUnsigned(data);
 		}
 		if (data.Simple) {
@@ -680,7 +680,7 @@ internal partial class BigUnsigned {
 					break;
 				}
 			}
-			bytes[i] = (byte)prev;
+			bytes[i] = prev;
 			// A byte that wrapped to 0xFF borrows from the next one.
 			if (prev != 0xFF) {
 				break;
@@ -785,10 +785,10 @@ internal partial class BigUnsigned {
 		if (data1.IsZero || data2.IsZero) {
 			return Zero;
 		}
-		if (data1.IsNext) {
+		if (data1.IsOne) {
 			return new BigUnsigned(data2);
 		}
-		if (data2.IsNext) {
+		if (data2.IsOne) {
 			return new BigUnsigned(data1);
 		}
 		// The bit lengths summing below 64 guarantee that the 64-bit product cannot overflow.
@@ -803,23 +803,23 @@ internal partial class BigUnsigned {
 		if (data2.Is2PowerN(out power)) {
 			return Shl(data1, power);
 		}
-		byte[] itter;
+		byte[] sparse;
 		int i, l;
 		BigUnsigned sum = null,
 			data;
-		if (data1.NextCount < data2.NextCount) {
-			itter = data1.GetBytes();
+		if (data1.BitCount < data2.BitCount) {
+			sparse = data1.GetBytes();
 			l = data1.Length;
 			data = data2;
 		}
 		else {
-			itter = data2.GetBytes();
+			sparse = data2.GetBytes();
 			l = data2.Length;
 			data = data1;
 		}
 		for (i = 0; i < l; i++) {			
 			int j = i << 3;
-			byte b = itter[i];
+			byte b = sparse[i];
 			for (int k = 0; k < 8; k++) {
 				if ((b & (1 << k)) != 0) {
 					sum += Shl(data, j + k);
@@ -836,11 +836,11 @@ internal partial class BigUnsigned {
 
 	public static BigUnsigned Two(int count) {
 		if (count < 64) {
-			return 1UL << (byte)count;
+			return 1UL << count;
 		}
 		int shift = count / 8;
 		byte[] bytes = new byte[shift + 1];
-		bytes[shift] = (byte)(1 << (byte)(count % 8));
+		bytes[shift] = (byte)(1 << count % 8);
 		return new BigUnsigned(bytes);
 	}
 
@@ -852,8 +852,8 @@ internal partial class BigUnsigned {
 		if (data.IsZero || count == 1) {
 			return data;
 		}
-		if (data.IsNext || count == 0) {
-			return Next;
+		if (data.IsOne || count == 0) {
+			return One;
 		}
 		int power;
 		if (data.Is2PowerN(out power)) {
@@ -883,7 +883,7 @@ internal partial class BigUnsigned {
 			if (IsZero) {
 				return 0;
 			}
-			if (IsNext) {
+			if (IsOne) {
 				return 1;
 			}
 			byte b;
@@ -928,43 +928,43 @@ internal partial class BigUnsigned {
 	#endregion
 
 	public static BigUnsigned DivRem(BigUnsigned data, ulong div, out ulong rem) {
-		BigUnsigned remXX;
-		BigUnsigned result = DivRem(data, new BigUnsigned(div), out remXX);
-		rem = remXX.ToUInt64();
+		BigUnsigned remainder;
+		BigUnsigned result = DivRem(data, new BigUnsigned(div), out remainder);
+		rem = remainder.ToUInt64();
 		return result;
 	}
 
 	/// <summary>
-	/// Returns the quotient and puts the remainder in remXX; division by zero gives Invalid.
+	/// Returns the quotient and puts the remainder in rem; division by zero gives Invalid.
 	/// </summary>
 	public static BigUnsigned DivRem(BigUnsigned data1, BigUnsigned data2,
-		out BigUnsigned remXX) {
-		remXX = Zero;
+		out BigUnsigned rem) {
+		rem = Zero;
 		if (data2.IsZero) {
 			return Invalid;
 		}
-		if (data2.IsNext) {
+		if (data2.IsOne) {
 			return new BigUnsigned(data1);
 		}
 		if (data1 == data2) {
-			return Next;
+			return One;
 		}
 		if (data1 < data2) {
-			remXX = data1;
+			rem = data1;
 			return Zero;
 		}
 		// A dividend below twice the divisor has quotient one.
 		if (data1 < Shl(data2, 1)) {
-			remXX = data1 - data2;
-			return Next;
+			rem = data1 - data2;
+			return One;
 		}
 		if (BothSimple(data1, data2)) {
-			remXX = data1.small % data2.small;
+			rem = data1.small % data2.small;
 			return data1.small / data2.small;
 		}
 		int power;
 		if (data2.Is2PowerN(out power)) {
-			return Shr(data1, power, out remXX, true);
+			return Shr(data1, power, out rem, true);
 		}
 		
 		// Long division: from the highest possible quotient bit down, each shifted divisor is
@@ -990,7 +990,7 @@ internal partial class BigUnsigned {
 				}
 			}
 		}
-		remXX = data1 - sum;
+		rem = data1 - sum;
 		return new BigUnsigned(data);
 	}
 	

@@ -663,7 +663,7 @@ internal class MainForm : Form
 						if (name == "**" || name == "<<" || name == ">>")
 						{
 							// Power and shift counts must fit in an int; otherwise the result is
-							// BigUnsigned.Next.
+							// BigUnsigned.One.
 							if (bb.CanInt32) // Число помещается в Int32
 							{
 								int nB = (int)bb;
@@ -675,7 +675,7 @@ internal class MainForm : Form
 							}
 							else
 							{
-								n = BigUnsigned.Next;
+								n = BigUnsigned.One;
 							}
 						}
 						else switch (name)

@@ -37,7 +37,7 @@ public class EngineTests
         {
             BigUnsigned r;
             var q = BigUnsigned.DivRem(n, d, out r);
-            Assert.True(r < d || d.IsNext);
+            Assert.True(r < d || d.IsOne);
             Assert.Equal(n, q * d + r);
         }
         BigUnsigned rest;
