@@ -83,8 +83,8 @@ internal class MainForm : Form
 	static int itemHeight;             // Высота полей ввода/вывода
 	static int buttonWidth;            // Ширина большой кнопки по умолчанию
 	static ArrayList forms = new ArrayList();     // Сделанные формы калькулятора
-	static Font dialogFont = new Font("Courier New",  9); // Шифт диалоговых окон
-	static Font buttonFont = new Font("Courier New", 10); // Шифт кнопок
+	static Font dialogFont = new Font("Courier New",  9); // Шрифт диалоговых окон
+	static Font buttonFont = new Font("Courier New", 10); // Шрифт кнопок
 
 	ToolTip toolTip;                    // Всплывающие подсказки
 
@@ -104,7 +104,7 @@ internal class MainForm : Form
 	int index;                         // Номер создаваемого поля ввода
 
 	bool inSetValues;                  // Процесс установки в поля больших чисел
-	uint base_P = 10;                  // Основание системы счисления
+	uint lastBase = 10;                // Основание системы счисления
 
 	InputText lastFocused;             // Последнее поле с фокусом
 
@@ -161,7 +161,7 @@ internal class MainForm : Form
 	bool InDown {get{return checks[2].Checked;}} // Вводить данные .2 формата (reversed)
 	bool InBoth {get{return checks[3].Checked;}} // Использование данных обоих форматов
 	bool Shorts {get{return checks[4].Checked;}} // Заполнять правые нули как e:N
-	bool InAuto {get {return IsAuto && !InBoth; }}  // Заполнение включено и не "несколько увеличенные формы"
+	bool InAuto {get {return IsAuto && !InBoth; }}  // Заполнение включено и не используются оба набора
 	bool ToDown {get {return InAuto && !InDown; }}  // Вводить данные снизу в верхние формы
 
 	uint InBase  // Основание системы счисления сверху
@@ -170,8 +170,8 @@ internal class MainForm : Form
 		{
 				 if (InForm == 3) return  2;      // Бинарный формат
 			else if (InForm == 2) return  8;      // Восьмеричный формат
-			else if (InForm == 0) return 16;      // Шестнадцатислойный формат
-			else                 return 10;      // Десяткичный формат
+			else if (InForm == 0) return 16;      // Шестнадцатеричный формат
+			else                 return 10;      // Десятичный формат
 		}
 	}
 
@@ -198,7 +198,7 @@ internal class MainForm : Form
 	{
 		forms.Add(this);
 
-		this.Text = theText;               // Операция
+		this.Text = theText;               // Заголовок окна
 
 		toolTip = new ToolTip();
 		toolTip.ShowAlways = true;
@@ -339,7 +339,7 @@ internal class MainForm : Form
 		return radio;
 	}
 
-	// Добавляем переключатель на закладку
+	// Добавляем флажок на закладку
 	CheckBox AddCheck(string name, string help, bool fromLeft)
 	{
 		CheckBox check = new CheckBox();
@@ -419,30 +419,30 @@ internal class MainForm : Form
 
 		InputText
 		input = inputs[index], // Основное поле
-		other = both ? input : down ? inputs[index + 3] : // Производное поле (в другой фом)
+		other = both ? input : down ? inputs[index + 3] : // Производное поле (в другой форме)
 		               inputs[index - 3];
 
 		uint inBase = InBase, myBase =
-		(both ? base_P : down ? 10 : inBase), // Основания: сворачиваемой (нажатая) части
+		(both ? lastBase : down ? 10 : inBase), // Основания: сворачиваемой (нажатая) части
 
-		other_P = both ? inBase : down ? inBase : 10; // Основания: развёртываемой (ненажатой) части
+		otherBase = both ? inBase : down ? inBase : 10; // Основания: развёртываемой (ненажатой) части
 
 		if (!input.IsEmpty) // Основное поле не пустое
 		{
-			bool shorts = Shorts; BigUnsigned u_2 = input.Datum;
+			bool shorts = Shorts; BigUnsigned number = input.Datum;
 
 			// A stored number is used when present; otherwise the text is parsed in the source
 			// base.
-			if (BigUnsigned.IsNull(u_2) || u_2.IsInvalid) u_2 = BigUnsigned.Parse(input.Value, myBase);
+			if (BigUnsigned.IsNull(number) || number.IsInvalid) number = BigUnsigned.Parse(input.Value, myBase);
 
 			// Index 2 and 5 are result fields; they are rewritten only on a forced fill.
 			if (index % 3 == 2)
 			{
 
-				if (force) input.SetValue(u_2, myBase, shorts); // Нужно заполнить "основное" поле производным значением
+				if (force) input.SetValue(number, myBase, shorts); // Нужно заполнить "основное" поле производным значением
 			}
 
-			other.SetValue(u_2, other_P, shorts);                // Заполняем поле производным значением
+			other.SetValue(number, otherBase, shorts);           // Заполняем поле производным значением
 		}
 		else other.Value = "";                              // Основное поле пустое
 	}
@@ -532,7 +532,7 @@ internal class MainForm : Form
 			if (toDown) Fill(false);            // Заполнение полей при вводе данных в нижние поля
 
 			// Stored after the fill, so Fill still converts from the previous base.
-			base_P = InBase;                    // Основание каталицируемой системы
+			lastBase = InBase;                  // Основание системы счисления
 		}
 
 		EndAction();
@@ -555,7 +555,7 @@ internal class MainForm : Form
 		}
 
 		if (c || s) ReadOnly();             // Разрешить/запретить ввод с "нижней" цифровой строки
-		if (a || p) SetSpace(true);         // Переритовка пробелов в выходных величинах
+		if (a || p) SetSpace(true);         // Перерисовка пробелов в выходных величинах
 		// Only the e:N change forces result fields to be redrawn.
 		if (c || a || e) Fill(e);           // Заполнение полей неподвижных величин
 
@@ -568,10 +568,10 @@ internal class MainForm : Form
 		InputText first = lastFocused;
 		string name = (sender as Button).Name;
 
-		bool alt   = ((ModifierKeys & Keys.Alt)     != 0); // Изминить верхние и нижние числа местами
+		bool alt   = ((ModifierKeys & Keys.Alt)     != 0); // Изменить верхние и нижние числа местами
 		bool shift = Common.IsShift;      // Использовать нижние числа/увеличить на единицу
 		bool ctrl  = Common.IsControl;    // Работать по указанному адресу
-		bool none  = Common.IsNone;       // Изминить верхние и нижние цифровые строки
+		bool none  = Common.IsNone;       // Изменить верхние и нижние цифровые строки
 
 		Cursor.Current = Cursors.WaitCursor; // Начало операции
 
@@ -635,7 +635,7 @@ internal class MainForm : Form
 			}
 			else // Выполнение действия
 			{
-				BigUnsigned n = BigUnsigned.Invalid, rr = BigUnsigned.Invalid; uint inM = toDown ? InBase : 10;
+				BigUnsigned n = BigUnsigned.Invalid, rr = BigUnsigned.Invalid; uint radix = toDown ? InBase : 10;
 				DateTime startTime = DateTime.Now;
 
 				try
@@ -644,19 +644,19 @@ internal class MainForm : Form
 					if (shift && (name == "+" || name == "−" || name == "<<" || name == ">>")) // Добавление/вычитание единицы или сдвиг на 1 в поле (Shift+Click)
 					{
 						// Fields 0..2 are decimal and 3..5 use the selected base.
-						inM = Array.IndexOf<InputText>(inputs, first) < 3 ? 10 : InBase;
-						BigUnsigned aa = BigUnsigned.Parse(first.Value, inM);
+						radix = Array.IndexOf<InputText>(inputs, first) < 3 ? 10 : InBase;
+						BigUnsigned aa = BigUnsigned.Parse(first.Value, radix);
 						if (name == "+") aa = BigUnsigned.Inc(aa);
 						else if (name == "−") aa = BigUnsigned.Dec(aa);
 						else if (name == ">>") aa = BigUnsigned.Shr(aa, 1);
 						else if (name == "<<") aa = BigUnsigned.Shl(aa, 1);
-						if (!aa.IsInvalid) first.SetValue(aa, inM, shorts);
+						if (!aa.IsInvalid) first.SetValue(aa, radix, shorts);
 					}
 					else // Вычисление по двум операндам
 					{
 						if (alt) strA = strR; // Alt+Click: результат вместо a
 
-						BigUnsigned aa = BigUnsigned.Parse(strA, inM), bb = BigUnsigned.Parse(strB, inM);
+						BigUnsigned aa = BigUnsigned.Parse(strA, radix), bb = BigUnsigned.Parse(strB, radix);
 
 						#region Actions
 
@@ -701,16 +701,16 @@ internal class MainForm : Form
 				// left as it is.
 				if (!n.IsInvalid) // Результат был вычислен
 				{
-					inputR.SetValue(n, inM, shorts);
+					inputR.SetValue(n, radix, shorts);
 					inputR.NameR = name; if (auto) inputP.NameR = name;      // Выполненное действие в строке состояний
 
 					nameR = oprTip1;
 
 					if (!rr.IsInvalid) // Вычисление остатка
 					{
-						bool rrIsNull = rr.IsZero; string rrTxt = rr.ToString(inM);
+						string rrTxt = rr.ToString(radix);
 						// "0" marks an exact result and "!" a non-zero remainder.
-						inputR.Other = rrTxt; inputR.NameR = (rrIsNull) ? "0" : "!";
+						inputR.Other = rrTxt; inputR.NameR = rr.IsZero ? "0" : "!";
 						nameR = string.Format(remTip2, rrTxt);
 					}
 				}
@@ -835,23 +835,21 @@ internal class MainForm : Form
 
 	#region Text
 
-	// Прессинг клавиш
+	// Нажатие клавиш
 	protected override bool ProcessDialogKey(Keys keyData)
 	{
 		string nameOf = null; int index = -1, index2 = -1;
-		Keys imm = keyData & Keys.KeyCode, dai = keyData & Keys.Modifiers;
-		bool shift = (dai & Keys.Shift) != 0;
+		Keys key = keyData & Keys.KeyCode, modifiers = keyData & Keys.Modifiers;
+		bool shift = (modifiers & Keys.Shift) != 0;
 		// Keys.Clear is sent by numpad 5 with NumLock off, so it is treated as NumPad5.
-		if (imm == Keys.Clear) imm = Keys.NumPad5;
+		if (key == Keys.Clear) key = Keys.NumPad5;
 
-		var fs = forms;
-
-		if (dai == Keys.Alt) // Alt+
+		if (modifiers == Keys.Alt) // Alt+
 		{
-			if (imm == Keys.Up || imm == Keys.Down) // Смена окна
+			if (key == Keys.Up || key == Keys.Down) // Смена окна
 			{
-				int back = imm == Keys.Up ? -1 : 1;
-				int index3 = fs.IndexOf(this) + back;
+				int back = key == Keys.Up ? -1 : 1;
+				int index3 = forms.IndexOf(this) + back;
 
 				while (index3 >= 0 && index3 < forms.Count)
 				{
@@ -861,7 +859,7 @@ internal class MainForm : Form
 				return true;
 			}
 
-			switch (imm)
+			switch (key)
 			{
 				case Keys.H:
 				case Keys.X: index = 0; break;
@@ -883,21 +881,21 @@ internal class MainForm : Form
 				case Keys.M: mainMove = !mainMove; return true;
 			}
 		}
-		else if ((dai & Keys.Control) != 0)
+		else if ((modifiers & Keys.Control) != 0)
 		{
-			if ((dai & Keys.Alt) != 0)
+			if ((modifiers & Keys.Alt) != 0)
 			{
-				bool arrows = imm >= Keys.PageUp && imm <= Keys.Down;
-				bool num = imm >= Keys.NumPad1 && imm <= Keys.NumPad9;
+				bool arrows = key >= Keys.PageUp && key <= Keys.Down;
+				bool num = key >= Keys.NumPad1 && key <= Keys.NumPad9;
 				if (!num && !arrows) return base.ProcessDialogKey(keyData);
 				Type t = typeof(MoveKeys), s = typeof(ScreenPosition);
 				// Numpad 1..9 map to positions 1..9; arrow and page keys map through the MoveKeys
 				// names.
-				Common.MoveInScreen(this, (ScreenPosition)Enum.ToObject(s, num ? imm - Keys.NumPad1 + 1 : (int)Enum.Parse(t, imm.ToString())));
+				Common.MoveInScreen(this, (ScreenPosition)Enum.ToObject(s, num ? key - Keys.NumPad1 + 1 : (int)Enum.Parse(t, key.ToString())));
 				return true;
 			}
 
-			switch (imm)
+			switch (key)
 			{
 				case Keys.C        : Clear(shift, true); return true;    // Очистка всех данных
 				case Keys.J        : (shift ? Program.TheForm : this).WindowState = FormWindowState.Minimized; return true;
@@ -917,7 +915,7 @@ internal class MainForm : Form
 				case Keys.F        : nameOf = "Fill"; break; // Заполнение полей производными значениями
 			}
 		}
-		else if (imm == Keys.F1) // Справка
+		else if (key == Keys.F1) // Справка
 		{
 			string path = "\"BigNumbers ({0}).txt\"";
 			// The path is quoted because it contains spaces and brackets.
@@ -925,7 +923,7 @@ internal class MainForm : Form
 
 			return true;
 		}
-		else if (imm == Keys.Escape) // Очистка "последних" данных с удалением доп. инфы
+		else if (key == Keys.Escape) // Очистка "последних" данных с удалением доп. инфы
 		{
 			Clear(shift, false);
 			return true;
@@ -967,16 +965,15 @@ internal class MainForm : Form
 			InputText control = lastFocused;
 			if (control == null || InAuto)
 			{
-				InputText[] texts = inputs;
-				int index = Array.IndexOf<InputText>(texts, control);
+				int index = Array.IndexOf<InputText>(inputs, control);
 
 				if (InDown)
 				{
 					// With auto fill, focus is moved to the first field of the set being typed
 					// into.
-					if (index < 3) control = texts[3];
+					if (index < 3) control = inputs[3];
 				}
-				else if (index > 2) control = texts[0];
+				else if (index > 2) control = inputs[0];
 			}
 
 			if (control != null) control.SetFocus();
@@ -989,9 +986,8 @@ internal class MainForm : Form
 	// Разрешить/запретить изменения
 	void ReadOnly()
 	{
-		InputText[] texts = inputs;
-		texts[0].ReadOnly = texts[1].ReadOnly = InDown && !InBoth;
-		texts[3].ReadOnly = texts[4].ReadOnly = !InDown && !InBoth;
+		inputs[0].ReadOnly = inputs[1].ReadOnly = InDown && !InBoth;
+		inputs[3].ReadOnly = inputs[4].ReadOnly = !InDown && !InBoth;
 	}
 
 	#region ToolTip
