@@ -64,15 +64,15 @@ internal static class Common {
 	/// </summary>
 	public static Rectangle InBounds(Form form, Rectangle rect, bool client) {
 		if (Program.NextWindows && form.FormBorderStyle != FormBorderStyle.None) {
-			int invert = form.Width - form.ClientSize.Width - 2;
+			int border = form.Width - form.ClientSize.Width - 2;
 			if (client) {
-				invert = -invert;
+				border = -border;
 			}
-			rect.Width += invert;
+			rect.Width += border;
 			// Only half the border is applied vertically and as the left offset.
-			invert /= 2;
-			rect.Height += invert;
-			rect.X -= invert;
+			border /= 2;
+			rect.Height += border;
+			rect.X -= border;
 		}
 		return rect;
 	}

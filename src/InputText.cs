@@ -30,51 +30,50 @@ internal class InputText : UserControl {
         }
     }
     public InputText(string label, string helpText) {
-        var Text = textBox = new TextBox();
-        var LtName = labelLt = new Label();
-        var RtName = labelRt = new Label();
+        textBox = new TextBox();
+        labelLt = new Label();
+        labelRt = new Label();
 
-        Text.Parent =
-            LtName.Parent =
-            RtName.Parent = this;
+        textBox.Parent =
+            labelLt.Parent =
+            labelRt.Parent = this;
 
         // Zero removes the length limit, so very long numbers fit.
-        Text.MaxLength = 0;
-        Text.BorderStyle = Common.TextBoxStyle;
-        Text.TextAlign = HorizontalAlignment.Right;
-        RtName.TextAlign = ContentAlignment.MiddleLeft;
-        LtName.TextAlign = ContentAlignment.MiddleRight;
+        textBox.MaxLength = 0;
+        textBox.BorderStyle = Common.TextBoxStyle;
+        textBox.TextAlign = HorizontalAlignment.Right;
+        labelRt.TextAlign = ContentAlignment.MiddleLeft;
+        labelLt.TextAlign = ContentAlignment.MiddleRight;
 
-        Text.Anchor = AnchorStyles.Top | AnchorStyles.Left |
-                      AnchorStyles.Right;
-        RtName.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+        textBox.Anchor = AnchorStyles.Top | AnchorStyles.Left |
+                         AnchorStyles.Right;
+        labelRt.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 
         Name = NameL = NameR =
             this.label = label;
         this.helpText = helpText;
-        Size = new Size(200, Text.Height + 1);
-        LtName.Width = LabelSizeL;
-        RtName.Width = LabelSizeR;
-        LtName.Height =
-        RtName.Height = Text.Height;
+        Size = new Size(200, textBox.Height + 1);
+        labelLt.Width = LabelSizeL;
+        labelRt.Width = LabelSizeR;
+        labelLt.Height =
+        labelRt.Height = textBox.Height;
         // The right label is anchored right, and the text box fills the gap with 4 pixels on each
         // side.
-        RtName.Left = ClientSize.Width - LabelSizeR;
-        Text.Left = LabelSizeL + 4;
-        Text.Width = RtName.Left - 4 - Text.Left;
+        labelRt.Left = ClientSize.Width - LabelSizeR;
+        textBox.Left = LabelSizeL + 4;
+        textBox.Width = labelRt.Left - 4 - textBox.Left;
 
-        Text.TextChanged += new EventHandler(TextBox_TextChanged);
-        Text.LostFocus += new EventHandler(TextBox_NewFocus);
-        Text.GotFocus += new EventHandler(TextBox_NewFocus);
-        LtName.Click += new EventHandler(Label_Click);
-        RtName.Click += new EventHandler(Label_Click);
+        textBox.TextChanged += new EventHandler(TextBox_TextChanged);
+        textBox.LostFocus += new EventHandler(TextBox_NewFocus);
+        textBox.GotFocus += new EventHandler(TextBox_NewFocus);
+        labelLt.Click += new EventHandler(Label_Click);
+        labelRt.Click += new EventHandler(Label_Click);
     }
     public void SetFocus() {
-        var Text = textBox;
-        Text.Select();
-        if (Text.SelectionLength != 0) {
-            Text.SelectionLength = 0;
-            Text.SelectionStart = Text.TextLength;
+        textBox.Select();
+        if (textBox.SelectionLength != 0) {
+            textBox.SelectionLength = 0;
+            textBox.SelectionStart = textBox.TextLength;
         }
     }
     /// <summary>
@@ -90,9 +89,8 @@ internal class InputText : UserControl {
     public bool ReadOnly {
         get { return textBox.ReadOnly; }
         set {
-            var Text = textBox;
-            Text.ReadOnly = value;
-            Text.BackColor = SystemColors.Window;
+            textBox.ReadOnly = value;
+            textBox.BackColor = SystemColors.Window;
         }
     }
     /// <summary>
@@ -101,10 +99,10 @@ internal class InputText : UserControl {
     /// </summary>
     public int Length {
         get {
-            var Text = Value;
-            int C, N, L = Text.Length;
-            if ((C = Text.LastIndexOf(':')) > 0 &&
-                 C < L - 1 && Int32.TryParse(Text.Substring(C + 1), out N))
+            var value = Value;
+            int C, N, L = value.Length;
+            if ((C = value.LastIndexOf(':')) > 0 &&
+                 C < L - 1 && Int32.TryParse(value.Substring(C + 1), out N))
                 L = C - 1 + N;
             return L;
         }
@@ -170,7 +168,7 @@ internal class InputText : UserControl {
         SetValue(data.ToString(based, shorts), false);
     }
     /// <summary>
-    /// Setting Text.Text raises TextChanged, which calls SetText again. This flag stops the
+    /// Setting textBox.Text raises TextChanged, which calls SetText again. This flag stops the
     /// reentry.
     /// </summary>
     private bool inSetText;
@@ -182,8 +180,7 @@ internal class InputText : UserControl {
 
         text = Common.RemoveSpace(text);
         int space = this.space, i, l = text.Length;
-        var Text = textBox;
-        var text1 = Text.Text;
+        var text1 = textBox.Text;
 
         var was = Common.Contains(text1, ' ');
         var now = space != 0;
@@ -201,10 +198,10 @@ internal class InputText : UserControl {
         }
 
         if (text1 != text) {
-            Text.SelectionLength = 0;
+            textBox.SelectionLength = 0;
             // The caret is kept as a distance from the end, so the digits to its right stay the
             // same.
-            int position = Text.TextLength - Text.SelectionStart;
+            int position = textBox.TextLength - textBox.SelectionStart;
 
             if (was != now)
                 if (fine) {
@@ -229,12 +226,12 @@ internal class InputText : UserControl {
                     }
                 }
 
-            Text.Text = text;
+            textBox.Text = text;
             l = text.Length;
             position = l - position;
             // If a ":" suffix appeared or vanished, the caret goes to the end. Otherwise the
             // position is clamped at 0.
-            Text.SelectionStart = fine ? position < 0 ? 0 : position : l;
+            textBox.SelectionStart = fine ? position < 0 ? 0 : position : l;
         }
 
         inSetText = false;

@@ -42,17 +42,17 @@ internal static class Program {
                 Common.TextBoxStyle = BorderStyle.Fixed3D;
             }
 
-        var Theme = Path.GetDirectoryName(Application.ExecutablePath);
+        var Folder = Path.GetDirectoryName(Application.ExecutablePath);
         // A network share (UNC path) has no drive letter, so DriveInfo would throw.
-        var Drive = Theme.StartsWith(@"\\") ? null : new DriveInfo(Theme);
+        var Drive = Folder.StartsWith(@"\\") ? null : new DriveInfo(Folder);
         // Relative paths then resolve against the executable's folder.
-        Directory.SetCurrentDirectory(Theme);
+        Directory.SetCurrentDirectory(Folder);
 
         // The folder is written to the default value of the user key only for a fixed drive with
         // no volume label.
         if (Drive != null && Drive.DriveType == DriveType.Fixed && String.IsNullOrEmpty(Drive.VolumeLabel)) {
             var Key = Registry.CurrentUser.CreateSubKey(@"Software\Example Software\Big Numbers");
-            Key.SetValue(null, Theme);
+            Key.SetValue(null, Folder);
             Key.Close();
         }
 
